@@ -1,0 +1,8 @@
+namespace marble.gsf.constant
+{
+	public enum CipherType
+	{
+		None,
+		RC4,
+	}
+}

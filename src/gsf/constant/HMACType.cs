@@ -1,0 +1,8 @@
+namespace marble.gsf.constant
+{
+	public enum HMACType
+	{
+		None,
+		SHA256,
+	}
+}

@@ -1,0 +1,10 @@
+namespace marble.gsf.error
+{
+	public enum GSFErrorCode
+	{
+		None,
+		CipherKeyNotFound,
+		HMACKeyNotFound,
+		InvalidHMAC,
+	}
+}

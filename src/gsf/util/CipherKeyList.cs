@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+using marble.gsf.constant;
+
+namespace marble.gsf.util
+{
+	public class CipherKeyList : Dictionary<CipherType, byte[]>
+	{
+	}
+}
