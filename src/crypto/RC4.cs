@@ -31,7 +31,6 @@ namespace marble.crypto
 			j = 0;
 			i = j;
 			v = j;
-			i = j;
 			for(; j < data.Length; j++)
 			{
 				i++;
