@@ -51,15 +51,15 @@ namespace marble.gsf
 				} 
 				else
 				{
-					int messageIDLen = 0;
-					if(notCompletedMessage.GetLength(ref messageIDLen) == false)
+					int bodyLength = 0;
+					if(notCompletedMessage.GetLength(ref bodyLength) == false)
 					{
 						return false;
 					}
 					
 					if(notCompletedMessage.body_ == null)
 					{
-						notCompletedMessage.body_ = new Byte[messageIDLen];
+						notCompletedMessage.body_ = new Byte[bodyLength];
 						notCompletedMessage.bodyWritePos_ = 0;
 					}
 					
