@@ -32,7 +32,7 @@ namespace marble.gsf
                 }
                 else if (!notCompletedMessage.IsValidHeader())
 				{
-					int remainHeaderLength = 4 - notCompletedMessage.headerWritePos_;
+					int remainHeaderLength = notCompletedMessage.header_.Length - notCompletedMessage.headerWritePos_;
 					if(recvBytesCount < remainHeaderLength)
 					{
 						Array.Copy(receiveBuffer, readPos, notCompletedMessage.header_, notCompletedMessage.headerWritePos_, recvBytesCount);
